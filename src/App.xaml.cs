@@ -10,8 +10,8 @@ using Pridevo.HttpTransfer.Gui.ViewModels.TransferSettings;
 using Pridevo.HttpTransfer.Shared;
 using Pridevo.HttpTransfer.Shared.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Toolkit.Mvvm.DependencyInjection;
-using Microsoft.Toolkit.Mvvm.Messaging;
+using CommunityToolkit.Mvvm.DependencyInjection;
+using CommunityToolkit.Mvvm.Messaging;
 using Serilog;
 
 namespace Pridevo.HttpTransfer.Gui;

@@ -5,8 +5,8 @@ using Pridevo.HttpTransfer.Gui.Helpers;
 using Pridevo.HttpTransfer.Gui.Services;
 using Pridevo.HttpTransfer.Shared;
 using MahApps.Metro.Controls.Dialogs;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 
 namespace Pridevo.HttpTransfer.Gui.ViewModels
 {

@@ -8,8 +8,8 @@ using Pridevo.HttpTransfer.Gui.Messages;
 using Pridevo.HttpTransfer.Gui.Models;
 using Pridevo.HttpTransfer.Shared;
 using Serilog;
-using Microsoft.Toolkit.Mvvm.Input;
-using Microsoft.Toolkit.Mvvm.Messaging;
+using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
 
 namespace Pridevo.HttpTransfer.Gui.ViewModels
 {
@@ -44,7 +44,9 @@ namespace Pridevo.HttpTransfer.Gui.ViewModels
                 GuiLogger?.Error(err.Item1);
             };
 
-            ManualTransferCommand = new AsyncRelayCommand(OnManualTransfer);
+            // A second invocation while a run is active cancels it, so concurrent executions must
+            // be allowed.
+            ManualTransferCommand = new AsyncRelayCommand(OnManualTransfer, AsyncRelayCommandOptions.AllowConcurrentExecutions);
             // The button label follows the command's running state, switching between start and
             // cancel.
             ManualTransferCommand.PropertyChanged += (_, _) => UpdateTransferButtonText();
@@ -217,9 +219,7 @@ namespace Pridevo.HttpTransfer.Gui.ViewModels
                     GuiLogger?.Warn("Some transfers succeeded, but some failed. See previous logs for more information.");
                 }
 
-                // Needs at least two failures; with exactly one failure and no successes, none of
-                // these summary lines is written.
-                if (okTransfers == 0 && failedTransfers > 1)
+                if (okTransfers == 0 && failedTransfers > 0)
                 {
                     GuiLogger?.Error("All transfers failed. See previous logs for more information.");
                 }

@@ -1,8 +1,8 @@
 using Pridevo.HttpTransfer.Gui.Messages;
 using Pridevo.HttpTransfer.Gui.Models;
 using MahApps.Metro.Controls.Dialogs;
-using Microsoft.Toolkit.Mvvm.Input;
-using Microsoft.Toolkit.Mvvm.Messaging;
+using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Pridevo.HttpTransfer.Gui.ViewModels;
 using MahApps.Metro.Controls;
-using Microsoft.Toolkit.Mvvm.DependencyInjection;
+using CommunityToolkit.Mvvm.DependencyInjection;
 
 namespace Pridevo.HttpTransfer.Gui.Views
 {
@@ -37,7 +37,7 @@ namespace Pridevo.HttpTransfer.Gui.Views
 
     private async void OnLoaded(object sender, RoutedEventArgs e)
     {
-      await this.ViewModel.InitializeDataAsync();
+      await this.ViewModel.InitializeAsync();
     }
   }
 }

@@ -4,7 +4,7 @@ using Pridevo.HttpTransfer.Shared.Entities;
 using System.Collections.ObjectModel;
 using System;
 using System.Collections.Generic;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 
 namespace Pridevo.HttpTransfer.Gui.ViewModels.TransferSettings;
 
@@ -82,7 +82,9 @@ public class HttpConfigViewModel : BaseViewModel
                 Name = dtm.Name,
                 Value = dtm.Value,
                 DateTimeFormat = dtm.DateTimeFormat,
-                HoursOffset = dtm.HoursOffset
+                DaysOffset = dtm.DaysOffset,
+                HoursOffset = dtm.HoursOffset,
+                MinutesOffset = dtm.MinutesOffset
             };
 
             SubscribeToQueryParamEvents(dateTimeMacroParameterViewModel);
@@ -116,7 +118,9 @@ public class HttpConfigViewModel : BaseViewModel
                         Name = dtm.Name ?? string.Empty,
                         Value = dtm.Value ?? string.Empty,
                         DateTimeFormat = dtm.DateTimeFormat ?? string.Empty,
-                        HoursOffset = dtm.HoursOffset
+                        DaysOffset = dtm.DaysOffset,
+                        HoursOffset = dtm.HoursOffset,
+                        MinutesOffset = dtm.MinutesOffset
                     });
                     continue;
 
@@ -274,7 +278,10 @@ public class HttpConfigViewModel : BaseViewModel
     /// </summary>
     private void SubscribeToQueryParamEvents(BaseParameterViewModel param)
     {
-        param.ErrorsChanged += (_, _) =>
+        // PropertyChanged, not ErrorsChanged: a valid value changed to another valid one raises no
+        // ErrorsChanged, yet changes the preview and the saved state. NoErrors is raised on every
+        // ErrorsChanged, so validity changes still come through here.
+        param.PropertyChanged += (_, _) =>
         {
             ValidateAllProperties();
             OnPropertyChanged(nameof(UrlQueryParametersValid));

@@ -3,8 +3,8 @@ using System.Linq;
 using Pridevo.HttpTransfer.Gui.Services;
 using Pridevo.HttpTransfer.Gui.ViewModels;
 using MahApps.Metro.Controls.Dialogs;
-using Microsoft.Toolkit.Mvvm.DependencyInjection;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.DependencyInjection;
+using CommunityToolkit.Mvvm.Input;
 using Microsoft.Win32.TaskScheduler;
 using Task = Microsoft.Win32.TaskScheduler.Task;
 
@@ -38,6 +38,13 @@ public class TaskTriggerViewModel : BaseViewModel, IDisposable
 
         _task = task;
         Trigger = trigger;
+        // The trigger's own values, so that the first edit does not register the defaults over
+        // them. A repetition of whole days shows as days, any other as hours.
+        _enabled = trigger.Enabled;
+        _startBoundary = trigger.StartBoundary;
+        var interval = trigger.Repetition.Interval;
+        _intervalType = interval.Ticks % TimeSpan.TicksPerDay == 0 ? TriggerIntervalType.Day : TriggerIntervalType.Hour;
+        _repeatInterval = (uint)(_intervalType == TriggerIntervalType.Day ? interval.TotalDays : interval.TotalHours);
 
         DeleteTriggerCommand = new AsyncRelayCommand(OnDeleteTriggerAsync);
         _dialogService = Ioc.Default.GetRequiredService<IDialogService>();

@@ -7,8 +7,8 @@ using Pridevo.HttpTransfer.Gui.Services;
 using Pridevo.HttpTransfer.Gui.ViewModels;
 using Pridevo.HttpTransfer.Shared;
 using MahApps.Metro.Controls.Dialogs;
-using Microsoft.Toolkit.Mvvm.DependencyInjection;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.DependencyInjection;
+using CommunityToolkit.Mvvm.Input;
 using Microsoft.Win32.TaskScheduler;
 using Task = Microsoft.Win32.TaskScheduler.Task;
 
