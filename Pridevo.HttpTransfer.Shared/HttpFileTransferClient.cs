@@ -6,6 +6,10 @@ using System.Threading.Tasks;
 
 namespace Pridevo.HttpTransfer.Shared;
 
+/// <summary>
+/// Awaits keep the caller's context, so the events reach the GUI on its own thread, where the
+/// handlers write to the log control.
+/// </summary>
 public class HttpFileTransferClient : IHttpFileTransferClient
 {
     private readonly HttpClient _httpClient = new();
