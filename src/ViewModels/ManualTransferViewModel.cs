@@ -155,6 +155,7 @@ namespace Pridevo.HttpTransfer.Gui.ViewModels
             var cancellationToken = _cancellationSource.Token;
 
             int okTransfers = 0, failedTransfers = 0;
+            var cancelled = false;
 
             // A null selection or the Guid.Empty entry means all configs; otherwise only configs
             // whose Id matches the selected one.
@@ -195,6 +196,7 @@ namespace Pridevo.HttpTransfer.Gui.ViewModels
                 catch (TaskCanceledException)
                 {
                     GuiLogger?.Info("Transfer was cancelled by user.");
+                    cancelled = true;
                     break;
                 }
                 catch (Exception ex)
@@ -209,7 +211,8 @@ namespace Pridevo.HttpTransfer.Gui.ViewModels
             //log some additional messages if "ALL" was chosen:
             if (moreThanOneLeft)
             {
-                if (okTransfers > 0 && failedTransfers == 0)
+                // After a cancel the remaining configs never ran, so not all of them succeeded.
+                if (okTransfers > 0 && failedTransfers == 0 && !cancelled)
                 {
                     GuiLogger?.Success($"All transfers completed successfully!");
                 }
@@ -230,9 +233,13 @@ namespace Pridevo.HttpTransfer.Gui.ViewModels
             /*
              * Setting this to null makes sure we can't click "cancel" on the button after
              * the transfer operation has already completed (because the operation is cancelled in this case).
+             * Only this run's source is cleared: after a cancel, a new run may already hold its own.
              */
-            _cancellationSource?.Dispose();
-            _cancellationSource = null;
+            if (_cancellationSource?.Token == cancellationToken)
+            {
+                _cancellationSource.Dispose();
+                _cancellationSource = null;
+            }
         }
 
         private static async Task OnOpenLogsFolderAsync() =>
