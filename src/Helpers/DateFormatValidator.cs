@@ -11,7 +11,7 @@ public class DateFormatValidator
     {
         try
         {
-            var formattedDate = DateTime.Now.ToString(format);
+            DateTime.Now.ToString(format);
             return true;
         }
         catch { }
