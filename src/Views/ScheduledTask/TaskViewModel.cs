@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Pridevo.HttpTransfer.Gui.Models;
 using Pridevo.HttpTransfer.Gui.Services;
 using Pridevo.HttpTransfer.Gui.ViewModels;
+using Pridevo.HttpTransfer.ConsoleTransfer;
 using Pridevo.HttpTransfer.Shared;
 using MahApps.Metro.Controls.Dialogs;
 using CommunityToolkit.Mvvm.DependencyInjection;
@@ -110,10 +111,10 @@ public class TaskViewModel : BaseViewModel, IDisposable
     /// </summary>
     public string? LastTaskResultReason => LastTaskResult switch
     {
-        0 => "(Transfer success)",
-        -1 => "(Transfer failed)",
-        -2 => "(Configuration Error)",
-        -3 => "(Invalid Parameters)",
+        Program.TransferSuccess => "(Transfer success)",
+        Program.TransferFailed => "(Transfer failed)",
+        Program.ConfigurationError => "(Configuration Error)",
+        Program.InvalidParameters => "(Invalid Parameters)",
         null => "(Unknown)",
         _ => $"({InteropHelper.GetTaskSchedulerErrorMessage(LastTaskResult.Value)})",
     };
